@@ -157,8 +157,8 @@ namespace WPfControls
             // A null source leaves the existing entries in place.
             if (auto == null || auto.EnumSource == null)
                 return;
-            // Entries are only appended: setting EnumSource again adds to nameValues without
-            // clearing it, so a repeated item gets a second entry.
+            // A new source replaces the entries of the previous one.
+            auto.nameValues = new List<NameValue>();
             foreach (var item in auto.EnumSource)
             {
                 // Primitives and strings are keyed by ToString(); any other item is keyed by the
@@ -192,9 +192,15 @@ namespace WPfControls
                         }
                         else if (values.Count == 1)
                         {
+                            // Typing completes the text to the full name with the caret at the
+                            // end; a deletion keeps the text, so it can still be edited.
                             // Replacing the text raises TextChanged again; the full name still
                             // matches itself, so the second pass selects the same entry and stops.
-                            PART_SERACHTEXT.Text = values[0].Name;
+                            if (e.Changes.Any(c => c.AddedLength > 0))
+                            {
+                                PART_SERACHTEXT.Text = values[0].Name;
+                                PART_SERACHTEXT.CaretIndex = PART_SERACHTEXT.Text.Length;
+                            }
                             SelectedItem = values[0].Value;
                             PART_DROPDOWN.IsOpen = false;
                         }
