@@ -17,7 +17,7 @@ namespace AutoCompleteTextBox.Tests
         [Fact]
         public void WindowBindsOnlyWhatTestVMHolds()
         {
-            XDocument window = XDocument.Load(Repo.File("002_AutoCompleteTextBoxForm/src/MainWindow.xaml"));
+            XDocument window = XDocument.Load(Repo.File("AutoCompleteTextBoxForm/src/MainWindow.xaml"));
             var paths = window.Descendants().Attributes()
                 .Select(a => Regex.Match(a.Value, @"^\{Binding\s+(?:Path=)?(\w+)"))
                 .Where(m => m.Success)

@@ -19,13 +19,13 @@ namespace AutoCompleteTextBox.Tests
         [Fact]
         public void DefaultTemplateHoldsEveryPartTheControlLooksUp()
         {
-            string code = File.ReadAllText(Repo.File("001_WPfControls/src/AutoCompleteTextBox.cs"));
+            string code = File.ReadAllText(Repo.File("WPfControls/src/AutoCompleteTextBox.cs"));
             var lookups = Regex.Matches(code, @"FindName\(""(PART_\w+)"", this\) as (\w+)")
                 .Cast<Match>()
                 .ToDictionary(m => m.Groups[1].Value, m => m.Groups[2].Value);
             Assert.Equal(4, lookups.Count);
 
-            XElement template = XDocument.Load(Repo.File("001_WPfControls/src/Themes/Generic.xaml"))
+            XElement template = XDocument.Load(Repo.File("WPfControls/src/Themes/Generic.xaml"))
                 .Descendants().Where(e => e.Name.LocalName == "Style" && (string)e.Attribute("TargetType") == "{x:Type local:AutoCompleteTextBox}")
                 .Descendants().Single(e => e.Name.LocalName == "ControlTemplate");
             var parts = template.Descendants().Where(e => e.Attribute(Xaml + "Name") != null)
