@@ -252,7 +252,7 @@ namespace WPfControls
         private void PART_PANEL_PreviewKeyDown(object sender, KeyEventArgs e)
         {
 
-            if ((e.Key == Key.Down || e.Key == Key.Up))
+            if (e.Key == Key.Down || e.Key == Key.Up)
             {
                 // Focus has to be inside the list before GetFocusingItem can find a focused
                 // container.
@@ -310,9 +310,8 @@ namespace WPfControls
                     {
                         if (isKeydown && PART_LISTVIEW.Items.IndexOf(item) + 1 <= PART_LISTVIEW.Items.Count - 1)
                         {
-                            objitem = PART_LISTVIEW.Items[(PART_LISTVIEW.Items.IndexOf(item) + 1)];
-                            curritem = (ListBoxItem)PART_LISTVIEW.ItemContainerGenerator.ContainerFromItem(objitem);
-                            return curritem;
+                            objitem = PART_LISTVIEW.Items[PART_LISTVIEW.Items.IndexOf(item) + 1];
+                            return PART_LISTVIEW.ItemContainerGenerator.ContainerFromItem(objitem);
                         }
                         else if (isKeydown && PART_LISTVIEW.Items.IndexOf(item) == PART_LISTVIEW.Items.Count - 1)
                         {
@@ -320,15 +319,13 @@ namespace WPfControls
                         }
                         else if (!isKeydown && PART_LISTVIEW.Items.IndexOf(item) - 1 >= 0)
                         {
-                            objitem = PART_LISTVIEW.Items[(PART_LISTVIEW.Items.IndexOf(item) - 1)];
-                            curritem = (ListBoxItem)PART_LISTVIEW.ItemContainerGenerator.ContainerFromItem(objitem);
-                            return curritem;
+                            objitem = PART_LISTVIEW.Items[PART_LISTVIEW.Items.IndexOf(item) - 1];
+                            return PART_LISTVIEW.ItemContainerGenerator.ContainerFromItem(objitem);
                         }
                     }
                 }
                 objitem = PART_LISTVIEW.Items[0];
-                ListBoxItem item1 = (ListBoxItem)PART_LISTVIEW.ItemContainerGenerator.ContainerFromItem(PART_LISTVIEW.Items[0]);
-                return item1;
+                return PART_LISTVIEW.ItemContainerGenerator.ContainerFromItem(PART_LISTVIEW.Items[0]);
             }
             return null;
         }
